@@ -48,12 +48,8 @@ namespace Obtanix
 
         private void ExecuteProTechSX54183794BVersion19Converter(string sidSpecification, ISettingsAccess2 settingsAccess, IUserMessages userMessages)
         {
-            // Only one converter is created per library instance; later calls reuse it with the
-            // sidSpecification and settingsAccess it was first given.
-            if (_ProTechSX54183794BVersion19Converter == null)
-            {
-                _ProTechSX54183794BVersion19Converter = new ProTechSX54183794BVersion19Converter(sidSpecification, settingsAccess);
-            }
+            // Each call builds its converter from the sidSpecification and settingsAccess it is given.
+            _ProTechSX54183794BVersion19Converter = new ProTechSX54183794BVersion19Converter(sidSpecification, settingsAccess);
             _ProTechSX54183794BVersion19Converter.Convert(userMessages);
         }
     }

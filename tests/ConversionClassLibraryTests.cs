@@ -54,4 +54,13 @@ public class ConversionClassLibraryTests
         Assert.Empty(target);
         Assert.Single(messages);
     }
+
+    [Fact]
+    public void ASecondConvertConvertsItsOwnSource()
+    {
+        var library = new ConversionClassLibrary();
+        Convert(library, "ProTechSX Version-16", "_AnalogInputParams._Mode=2");
+        var (target, _) = Convert(library, "ProTechSX Version-14", "_ValveTypeId._IdModuleVersion=3");
+        Assert.Equal("3", target["_ValveTypeId._IdModuleVersion"]);
+    }
 }
