@@ -76,13 +76,12 @@ namespace Obtanix
 
         public static Assembly FindAssembly(object sender, ResolveEventArgs args)
         {
-            // Whatever assembly name is requested, the same helper file is returned whenever it
-            // exists.
+            // Only a request for the helper library itself is answered, and only when its file exists.
             string name = new AssemblyName(args.Name).Name;
             string file = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Obtanix\ToolKit\SettingsConversion\9927-1837C.dll";
             // Returning null lets the runtime carry on with its normal failure for an unresolved
             // assembly.
-            if (!File.Exists(file))
+            if (name != "9927-1837C" || !File.Exists(file))
                 return null;
             return Assembly.LoadFrom(file);
         }

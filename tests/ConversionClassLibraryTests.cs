@@ -63,4 +63,10 @@ public class ConversionClassLibraryTests
         var (target, _) = Convert(library, "ProTechSX Version-14", "_ValveTypeId._IdModuleVersion=3");
         Assert.Equal("3", target["_ValveTypeId._IdModuleVersion"]);
     }
+
+    [Fact]
+    public void FindAssemblyReturnsNullForAnAssemblyNotInTheCommonDataFolder()
+    {
+        Assert.Null(ProTechSX54183794BVersion19Converter.FindAssembly(null, new ResolveEventArgs("Other.Assembly")));
+    }
 }
