@@ -90,9 +90,10 @@ namespace Obtanix.SidAnalyzer
             Dictionary<string, string> group = null;
             foreach (string line in File.ReadAllLines(path))
             {
-                string[] pair = line.Trim().Split('=', 2);
-                if (line.StartsWith("["))
-                    groups[line.Trim().Trim('[', ']')] = group = new Dictionary<string, string>();
+                string text = line.Trim();
+                string[] pair = text.Split('=', 2);
+                if (text.StartsWith("["))
+                    groups[text.Trim('[', ']')] = group = new Dictionary<string, string>();
                 else if (pair.Length == 2)
                     group[pair[0]] = pair[1];
             }
